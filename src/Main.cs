@@ -183,12 +183,11 @@ namespace PowerOfLove
                         var lovers = DateFile.instance.GetLifeDateList(actorId, 801, true);
                         foreach (int loverId in lovers)
                         {
-                            // These lists are read for actorId on every pass, not for loverId, so
-                            // blow rises by one per lover entry whenever the actor has no 309, 306
-                            // or 312 links.
-                            var yeah = DateFile.instance.GetActorSocial(actorId, 309, true, false);
-                            yeah.AddRange(DateFile.instance.GetActorSocial(actorId, 306, true, false));
-                            yeah.AddRange(DateFile.instance.GetActorSocial(actorId, 312, true, false));
+                            // blow rises by one for each lover entry that has no 309, 306 or 312
+                            // links of its own.
+                            var yeah = DateFile.instance.GetActorSocial(loverId, 309, true, false);
+                            yeah.AddRange(DateFile.instance.GetActorSocial(loverId, 306, true, false));
+                            yeah.AddRange(DateFile.instance.GetActorSocial(loverId, 312, true, false));
                             if(yeah.Count == 0)
                             {
                                 blow++;

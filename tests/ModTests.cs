@@ -179,6 +179,17 @@ public class ModTests
     }
 
     [Fact]
+    public void PowerBonusReversedCountsLoversWithoutLinks()
+    {
+        var game = Game();
+        Main.settings.loveless = true;
+        Life(game, 1, 801).AddRange(new[] { 2, 3 });
+        Link(game, 309, 3, 4);
+        // No spouse and lover 2 without links: blow 2.
+        Assert.Equal(64, game.GetGongFaBasePower(1, 1));
+    }
+
+    [Fact]
     public void PureLoveRules()
     {
         var game = Game();
