@@ -2,11 +2,9 @@ using UnityEngine;
 using UnityModManagerNet;
 using System.Linq;
 using System.Collections.Generic;
-using System;
 using System.IO;
 using Harmony12;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace PowerOfLove
 {
@@ -71,7 +69,7 @@ namespace PowerOfLove
             }
 
             GUILayout.BeginHorizontal();
-            settings.loveless = GUILayout.Toggle(settings.loveless, "都说了不能逆练啦！", new GUILayoutOption[0]);
+            settings.loveless = GUILayout.Toggle(settings.loveless, "都说了不能逆练啦！");
             GUILayout.EndHorizontal();
             if (GUILayout.Button("生死契阔", GUILayout.Width(300)))
             {
@@ -80,11 +78,7 @@ namespace PowerOfLove
                 if (!DateFile.instance.actorGongFas[id].Keys.Contains(2000))
                 {
                     // New entry for skill 2000: values 100, 0, 0.
-                    int[] array = new int[]
-                    {
-                        100,0,0
-                    };
-                    DateFile.instance.actorGongFas[id].Add(2000, array);
+                    DateFile.instance.actorGongFas[id].Add(2000, new int[] { 100, 0, 0 });
                 }
             }
 
