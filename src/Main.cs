@@ -160,10 +160,10 @@ namespace PowerOfLove
             // The bonus applies only while skill 2000 sits in equipped slot list 0 of this actor.
             if (DateFile.instance.GetActorEquipGongFa(actorId)[0].Contains(2000))
             {
-                int famous = DateFile.instance.GetGongFaFTyp(actorId, 2000);
+                int fTyp = DateFile.instance.GetGongFaFTyp(actorId, 2000);
 
                 //大魔
-                if (famous == 1)
+                if (fTyp == 1)
                 {
                     int blow = 0;
                     if (!DateFile.instance.HaveLifeDate(actorId, 309))
@@ -179,10 +179,10 @@ namespace PowerOfLove
                         {
                             // blow rises by one for each lover entry that has no 309, 306 or 312
                             // links of its own.
-                            var yeah = DateFile.instance.GetActorSocial(loverId, 309, true, false);
-                            yeah.AddRange(DateFile.instance.GetActorSocial(loverId, 306, true, false));
-                            yeah.AddRange(DateFile.instance.GetActorSocial(loverId, 312, true, false));
-                            if(yeah.Count == 0)
+                            var links = DateFile.instance.GetActorSocial(loverId, 309, true, false);
+                            links.AddRange(DateFile.instance.GetActorSocial(loverId, 306, true, false));
+                            links.AddRange(DateFile.instance.GetActorSocial(loverId, 312, true, false));
+                            if(links.Count == 0)
                             {
                                 blow++;
                             }
@@ -194,7 +194,7 @@ namespace PowerOfLove
                     __result += blow * 7;
                 }
 
-                if (DateFile.instance.HaveLifeDate(actorId, 309) && famous == 0)
+                if (DateFile.instance.HaveLifeDate(actorId, 309) && fTyp == 0)
                 {
                     //道侣
                     int jiyou = DateFile.instance.GetActorSocial(actorId, 309, true, false)[0];
@@ -264,12 +264,12 @@ namespace PowerOfLove
                         {
                             if (DateFile.instance.actorSocialDate.ContainsKey(soId))
                             {
-                                List<int> aList = new List<int>(DateFile.instance.actorSocialDate[soId]);
+                                List<int> actors = new List<int>(DateFile.instance.actorSocialDate[soId]);
                                 // Only social entries holding exactly two actors are tested as a
                                 // couple.
-                                if (aList.Count == 2)
+                                if (actors.Count == 2)
                                 {
-                                    if (PureLove(aList[0], aList[1]))
+                                    if (PureLove(actors[0], actors[1]))
                                     {
                                         pureNum += 1;
                                     }
@@ -346,23 +346,23 @@ namespace PowerOfLove
         public static List<int> Greenhats(int actorId, bool getdieactor)
         {
             var dao = new List<int>();
-            var nai = new List<int>();
-            var nnai = new List<int>();
+            var partners = new List<int>();
+            var greenhats = new List<int>();
 
             dao.AddRange(DateFile.instance.GetActorSocial(actorId, 309, getdieactor, false));
-            nai.AddRange(DateFile.instance.GetActorSocial(actorId, 306, getdieactor, false));
-            nai.AddRange(DateFile.instance.GetActorSocial(actorId, 312, getdieactor, false));
+            partners.AddRange(DateFile.instance.GetActorSocial(actorId, 306, getdieactor, false));
+            partners.AddRange(DateFile.instance.GetActorSocial(actorId, 312, getdieactor, false));
 
             // An id found under both 306 and 312 is kept once; one also under 309 is dropped.
-            foreach (int nid in nai)
+            foreach (int nid in partners)
             {
-                if (!dao.Contains(nid) && !nnai.Contains(nid))
+                if (!dao.Contains(nid) && !greenhats.Contains(nid))
                 {
-                    nnai.Add(nid);
+                    greenhats.Add(nid);
                 }
             }
 
-            return nnai;
+            return greenhats;
         }
     }
 }
